@@ -1,0 +1,67 @@
+using UnityEngine;
+
+public class UfoPlayer : MonoBehaviour {
+	
+	public float speed;
+	
+	public float rotationSpeed;
+	public float rotationIncrementTime;
+	private float currentRotation;
+	
+	public GameObject directionIndicator;
+	
+	public bool toggleDirection;
+	
+	private bool moveForward = true;
+	
+	private float timer;
+	
+	void Update() {
+		if(moveForward) {
+			transform.Translate(Vector3.forward * (speed / 100f));
+		}
+	}
+	
+	public void HoldingButton() {
+		if(directionIndicator == null) {
+			moveForward = false;
+			currentRotation += rotationSpeed;
+			transform.rotation = Quaternion.Euler(transform.rotation.x, currentRotation, transform.rotation.z);
+		} else {
+			if(rotationIncrementTime > 0f) {
+				if(timer < Time.time) {
+					currentRotation += rotationSpeed;
+					directionIndicator.transform.rotation = Quaternion.Euler(directionIndicator.transform.rotation.x, currentRotation, directionIndicator.transform.rotation.z);
+					timer = Time.time + rotationIncrementTime;
+				}
+			}
+		}
+	}
+	public void ReleasedButton() {
+		moveForward = true;
+		if(directionIndicator) {
+			transform.rotation = Quaternion.Euler(transform.rotation.x, currentRotation, transform.rotation.z);
+			directionIndicator.transform.rotation = Quaternion.Euler(directionIndicator.transform.rotation.x, currentRotation, directionIndicator.transform.rotation.z);
+		}
+	}
+	public void PressedButton() {
+		if(directionIndicator && toggleDirection) {
+			rotationSpeed = -rotationSpeed;
+			timer = Time.time + rotationIncrementTime;
+		}
+		if(rotationIncrementTime > 0f) {
+			timer = Time.time;
+		}
+	}
+	
+	void OnTriggerEnter(Collider other) {
+		if(other.gameObject.tag == "Monster") {
+			Singleton<UfoManager>.Instance.PlayerDied();
+		} else if(other.gameObject.tag == "Health") {
+			Destroy(other.gameObject);
+			Singleton<UfoManager>.Instance.IncrementScore();
+		} else if(other.gameObject.tag == "Floor") {
+			Singleton<UfoManager>.Instance.PlayerDied();
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class iOSPlatformTools : PlatformTools {
+
+	public iOSPlatformTools() {
+	}
+
+}
