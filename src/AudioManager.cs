@@ -266,7 +266,7 @@ public class AudioManager : Singleton<AudioManager>
                 {
                     foundSource.Pause();
                 }
-                else if (!foundSource.isPlaying)
+                else if (!paused && !foundSource.isPlaying)
                 {
                     foundSource.Play();
                 }
@@ -314,9 +314,10 @@ public class AudioManager : Singleton<AudioManager>
         return playing;
     }
 
-    // Applies the current sound enabled state to the channel bank and all looping sounds
+    // Switches sound on or off and applies that to the channel bank and all looping sounds
     public void ToggleSound()
     {
+        soundEnabled = !soundEnabled;
         audioBank.ToggleSound(soundEnabled);
 
         // The looping records are structs, so they are collected into a new dictionary

@@ -13,7 +13,7 @@ public class Logger {
 	public static User logUser = User.NonUser;
 
 	private static bool ShouldLog(User user) {
-        return true;
+        return logUser == User.All || (logUser != User.None && user == logUser);
     }
 
 	public static void UserLog(User user, object args){

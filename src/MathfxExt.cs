@@ -58,9 +58,9 @@ public class MathfxExt
 		float wrappedFirst = Mathf.Repeat(first, 360.0f);
 		float wrappedSecond = Mathf.Repeat(second, 360.0f);
 		// With first 350 and second 10, the wrapped branch below gives forward 20 and backward
-		// 340; equal angles give forward 0 but backward 360.
+		// 340; equal angles are 0 apart either way.
 		float forwardDelta = wrappedSecond - wrappedFirst;
-		float backwardDelta = wrappedFirst + 360.0f - wrappedSecond;
+		float backwardDelta = wrappedFirst == wrappedSecond ? 0.0f : wrappedFirst + 360.0f - wrappedSecond;
 		if (wrappedSecond < wrappedFirst)
 		{
 			backwardDelta = wrappedFirst - wrappedSecond;
@@ -86,9 +86,10 @@ public class MathfxExt
 
 		float result = wrappedCurrent;
 
-		// Equal current and target take the wrap branch in either direction, so the angle moves by
-		// maxDelta instead of staying put.
-		if (forward)
+		// Equal current and target need no move in either direction.
+		if (wrappedCurrent == wrappedTarget)
+			result = wrappedTarget;
+		else if (forward)
 		{
 			// Forward angle delta, wrapped
 			if (wrappedCurrent < wrappedTarget)

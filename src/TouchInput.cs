@@ -292,7 +292,7 @@ public class TouchInput : Singleton<TouchInput> {
 				Debug.DrawRay( screenRay.origin, screenRay.direction, Color.red, 1.0f );
 			}
 			
-			if ( specificCollider == null && rayHitInfo.collider && rayHitInfo.collider.gameObject.layer != 512 ) {
+			if ( specificCollider == null && rayHitInfo.collider && ( 1 << rayHitInfo.collider.gameObject.layer ) != (int)Constants.Layers.TriggerTouch ) {
 				Logger.Log( "Hit background: " + rayHitInfo.collider.gameObject.name );
 				rayHitInfo = new RaycastHit();
 			}

@@ -511,11 +511,10 @@ public class Utils
 			float heightRatio = maxItemHeight / (float)sprite.height;
 			float widthRatio = maxItemWidth / (float)sprite.width;
 
-			// A ratio of 1 or more marks a dimension that already fits and counts as 0, so the
-			// larger of the shrinking ratios is used. Example: 200x100 into 100x100 gives a height
-			// ratio of 1→0 and a width ratio of 0.5, so the sprite becomes 100x50 after truncation
+			// The smaller ratio makes both sides fit. Example: 400x200 into 100x100 gives a height
+			// ratio of 0.5 and a width ratio of 0.25, so the sprite becomes 100x50 after truncation
 			// to int.
-			float maxRatio = Mathf.Max(heightRatio < 1.0f ? heightRatio : 0.0f, widthRatio < 1.0f ? widthRatio : 0.0f);
+			float maxRatio = Mathf.Min(heightRatio, widthRatio);
 
 			sprite.width = (int)(sprite.width * maxRatio);
 			sprite.height = (int)(sprite.height * maxRatio);

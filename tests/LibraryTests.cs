@@ -163,6 +163,22 @@ public class UtilsTests : EngineTest
 	}
 
 	[Fact]
+	public void FitSpriteShrinksBothSidesToFit()
+	{
+		UISprite sprite = new GameObject().AddComponent<UISprite>();
+		sprite.width = 400;
+		sprite.height = 200;
+		Utils.FitSprite(sprite, 100f, 100f);
+		Assert.Equal(new[] { 100, 50 }, new[] { sprite.width, sprite.height });
+		sprite.width = 50;
+		sprite.height = 300;
+		Utils.FitSprite(sprite, 100f, 100f);
+		Assert.Equal(new[] { 16, 100 }, new[] { sprite.width, sprite.height });
+		Utils.FitSprite(sprite, 100f, 100f);
+		Assert.Equal(new[] { 16, 100 }, new[] { sprite.width, sprite.height });
+	}
+
+	[Fact]
 	public void TermStartIsTheLastWholeTermSinceTheFirst()
 	{
 		long now = Utils.TimeSinceEpoch();
@@ -243,6 +259,15 @@ public class MathfxExtTests
 		Assert.Equal(340f, MathfxExt.DirectionalAngleDelta(350f, 10f, false), 3);
 		Assert.Equal(340f, MathfxExt.DirectionalAngleDelta(10f, -10f, true), 3);
 		Assert.Equal(20f, MathfxExt.DirectionalAngleDelta(10f, 710f, false), 3);
+	}
+
+	[Fact]
+	public void EqualAnglesAreNoDistanceApartAndNeedNoMove()
+	{
+		Assert.Equal(0f, MathfxExt.DirectionalAngleDelta(30f, 390f, true));
+		Assert.Equal(0f, MathfxExt.DirectionalAngleDelta(30f, 390f, false));
+		Assert.Equal(30f, MathfxExt.MoveTowardsAngleDirection(30f, 390f, 10f, true));
+		Assert.Equal(30f, MathfxExt.MoveTowardsAngleDirection(30f, 390f, 10f, false));
 	}
 
 	[Fact]

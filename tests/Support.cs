@@ -21,6 +21,13 @@ public abstract class EngineTest : IDisposable
 
 	protected string Output { get { return output.ToString(); } }
 
+	/// Builds a scene the way a level loads: every object wakes once all are built.
+	protected static void Scene(Action build)
+	{
+		EngineHost.RegisterLevel(0, build);
+		EngineHost.LoadLevel(0);
+	}
+
 	protected static void Frames(int count)
 	{
 		for (int i = 0; i < count; i++)
