@@ -17,6 +17,15 @@ public class UfoPlayer : MonoBehaviour {
 	private float timer;
 	
 	void Update() {
+		TouchInput.TouchRecord touch = Singleton<TouchInput>.Instance.GetFirstGameRegionTouch();
+		if(TouchInput.TouchTriggered(touch)) {
+			PressedButton();
+		} else if(TouchInput.TouchPressed(touch)) {
+			HoldingButton();
+		} else if(TouchInput.TouchReleased(touch)) {
+			ReleasedButton();
+		}
+		
 		if(moveForward) {
 			transform.Translate(Vector3.forward * (speed / 100f));
 		}

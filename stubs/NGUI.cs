@@ -59,3 +59,26 @@ public static class NGUITools
 		return go;
 	}
 }
+
+/// A button's wiring: sends functionName to target when the button is clicked, or pressed, as
+/// trigger says.
+public class UIButtonMessage : MonoBehaviour
+{
+	public enum Trigger { OnClick, OnPress }
+
+	public GameObject target;
+	public string functionName;
+	public Trigger trigger = Trigger.OnClick;
+
+	void OnClick()
+	{
+		if (trigger == Trigger.OnClick)
+			target.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
+	}
+
+	void OnPress(bool isPressed)
+	{
+		if (isPressed && trigger == Trigger.OnPress)
+			target.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
+	}
+}

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -21,6 +22,12 @@ public abstract class EngineTest : IDisposable
 
 	protected string Output { get { return output.ToString(); } }
 
+	/// How many lines of the output are exactly this.
+	protected int Times(string line) { return Output.Split('\n').Count(l => l.TrimEnd() == line); }
+
+	/// How many scene objects have this name.
+	protected static int Count(string name) { return EngineHost.SceneObjects().Count(o => o.name == name); }
+
 	/// Builds a scene the way a level loads: every object wakes once all are built.
 	protected static void Scene(Action build)
 	{
@@ -39,5 +46,19 @@ public abstract class EngineTest : IDisposable
 		Console.SetOut(console);
 		if (Directory.Exists(EngineHost.dataPath))
 			Directory.Delete(EngineHost.dataPath, true);
+	}
+}
+
+/// A game as the example starts and plays it, driven by the example's commands.
+public abstract class GameTest : EngineTest
+{
+	protected Game game;
+
+	protected GameTest(string name) { game = Game.Start(name); }
+
+	protected void Do(params string[] commands)
+	{
+		foreach (string command in commands)
+			game.Run(command);
 	}
 }
