@@ -203,8 +203,13 @@ namespace UnityEngine
 		public static float value { get { return generator.Next(0, 16777217) / 16777216f; } }
 		/// Between min and max, both included.
 		public static float Range(float min, float max) { return min + (max - min) * value; }
-		/// From min up to max, which is excluded; min when the range is empty.
-		public static int Range(int min, int max) { return max > min ? generator.Next(min, max) : min; }
+		/// From min up to max, which is excluded; a reversed range counts down from min.
+		public static int Range(int min, int max)
+		{
+			if (max > min)
+				return generator.Next(min, max);
+			return max < min ? min - generator.Next(0, min - max) : min;
+		}
 	}
 
 	public struct Color

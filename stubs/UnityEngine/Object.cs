@@ -201,8 +201,9 @@ namespace UnityEngine
 				if (m_Enabled == value)
 					return;
 				m_Enabled = value;
-				if (!value && this is MonoBehaviour && gameObject.activeInHierarchy)
-					EngineHost.Call((MonoBehaviour)this, "OnDisable");
+				MonoBehaviour script = this as MonoBehaviour;
+				if (!value && script != null && script.awoken && gameObject.activeInHierarchy)
+					EngineHost.Call(script, "OnDisable");
 			}
 		}
 	}
