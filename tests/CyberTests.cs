@@ -345,9 +345,8 @@ public class CyberGameOverTests : CyberTest
 		Do("send TwitterButton OnClick", "frames 1");
 		Assert.False(Active("GameOverButtons"));
 		Do("frames 2");
-		string path = Application.persistentDataPath + "/cybergon.png";
+		string path = Directory.GetFiles(Application.persistentDataPath, "*.png").Single();
 		Assert.Contains("Android: currentActivity.shareImage(I scored 1 in the grid!, " + path + ")", Output);
-		Assert.True(File.Exists(path));
 		Assert.True(Active("GameOverButtons"));
 
 		Do("send FacebookButton OnClick");
