@@ -369,6 +369,7 @@ public class AudioChannelBank : SelriRixBehavior
         // Put the channel at the end of the recently used list
         m_recentlyUsedChannels.Remove(channel);
         m_recentlyUsedChannels.Add(channel);
+        m_channelsIn3D.Remove(channel);
 
         channel.transformFor3D = null;
         channel.maxVolume = 1.0f;

@@ -39,12 +39,12 @@ public class AudioMixer : SelriRixBehavior {
 
     // Update is called once per frame
     void Update () {
+        float dt = Time.realtimeSinceStartup - lastRealTime;
+        lastRealTime = Time.realtimeSinceStartup;
+
         if(paused) {
             return;
         }
-
-        float dt = Time.realtimeSinceStartup - lastRealTime;
-        lastRealTime = Time.realtimeSinceStartup;
 
         // Fade up current channel
         AudioSource mainChannel = GetMainAudioChannel();

@@ -133,7 +133,7 @@ public class MathfxExt
 			else
 			{
 				// The target lies past the wrap point
-				if (wrappedCurrent - maxDelta > 0.0f)
+				if (wrappedCurrent - maxDelta >= 0.0f)
 					result = wrappedCurrent - maxDelta;
 				else
 				{

@@ -92,7 +92,7 @@ public class SocialNetworkScreenshot : MonoBehaviour
 	{
 		if( respondToClick )
 		{
-			string scoreString = Singleton<CyberManager>.Instance.Score.ToString( "#,#" );
+			string scoreString = Singleton<CyberManager>.Instance.Score.ToString( "#,0" );
 	
 			string msgToSend = string.Format( messageFormatString, scoreString );
 

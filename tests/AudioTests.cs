@@ -63,7 +63,7 @@ public class AudioManagerTests : AudioTest
 		Transform source = At("source", listener + new Vector3(-5f, 0f, 0f));
 		manager.audio3DMode = AudioManager.Audio3DMode.Fake;
 		AudioClip fake = Clip("fake", 5f);
-		manager.PlayOneShot3D(fake, 1f, 128, null, source, 1f, 9f, false);
+		manager.PlayOneShot3D(fake, 1f, 250, null, source, 1f, 9f, false);
 		Frames(1);
 		Assert.Equal(-0.5f, SourceOf(fake).pan, 1);
 		Assert.Equal(0.5f, SourceOf(fake).volume, 1);
@@ -74,6 +74,13 @@ public class AudioManagerTests : AudioTest
 		source.position = new Vector3(3f, 2f, 1f);
 		Frames(1);
 		Assert.Equal(source.position, SourceOf(real).transform.position);
+
+		// A 2D sound that takes the channel over while the 3D one plays is not faked as 3D.
+		AudioClip plain = null;
+		for (int i = 0; i < 10 && SourceOf(fake) != null; i++)
+			manager.PlayOneShot(plain = Clip("plain" + i, 5f), 0.7f, false);
+		Frames(1);
+		Assert.Equal(0.7f, SourceOf(plain).volume);
 	}
 
 	[Fact]
@@ -152,14 +159,19 @@ public class AudioMixerTests : AudioTest
 		mixer.PlayLooping(second, AudioMixer.PlayMode.Fade);
 		Frames(15);
 		Assert.InRange(SourceOf(first).volume, 0.2f, 0.4f);
+
+		// Time spent paused does not count toward the fade.
+		mixer.Pause();
+		Assert.False(SourceOf(second).isPlaying);
+		Frames(30);
+		mixer.Resume();
+		Assert.True(SourceOf(second).isPlaying);
+		Frames(1);
+		Assert.InRange(SourceOf(first).volume, 0.15f, 0.4f);
 		Frames(30);
 		Assert.Null(SourceOf(first));
 		Assert.Equal(0.6f, SourceOf(second).volume, 3);
 
-		mixer.Pause();
-		Assert.False(SourceOf(second).isPlaying);
-		mixer.Resume();
-		Assert.True(SourceOf(second).isPlaying);
 		mixer.Stop(AudioMixer.PlayMode.Immediate);
 		Assert.Null(SourceOf(second));
 

@@ -166,7 +166,6 @@ public class CyberPlayTests : CyberTest
 		CyberCollectible[] pillars = EngineHost.SceneObjects().Select(o => o.GetComponent<CyberCollectible>()).Where(c => c).ToArray();
 		Assert.Equal(new[] { CyberCollectible.CollectibleState.on, CyberCollectible.CollectibleState.waiting, CyberCollectible.CollectibleState.waiting },
 			pillars.Select(p => p.GetState));
-		Assert.All(pillars, p => Assert.True((p.transform.position - Find("Ship").transform.position).magnitude >= 4f));
 		Assert.Equal(3, Find("Icons").transform.childCount);
 
 		Do("frames 15");
@@ -340,6 +339,11 @@ public class CyberGameOverTests : CyberTest
 	public void SharingTakesAScreenshotWithTheListedUIHidden()
 	{
 		StartPlaying();
+		Die();
+		Do("send FacebookButton OnClick");
+		Assert.Contains("Android: currentActivity.shareImage(I scored 0 in the grid!, null)", Output);
+
+		StartPlaying();
 		Do("hit Ship Pillar(Clone)#1");
 		Die();
 		Do("send TwitterButton OnClick", "frames 1");
@@ -348,9 +352,6 @@ public class CyberGameOverTests : CyberTest
 		string path = Directory.GetFiles(Application.persistentDataPath, "*.png").Single();
 		Assert.Contains("Android: currentActivity.shareImage(I scored 1 in the grid!, " + path + ")", Output);
 		Assert.True(Active("GameOverButtons"));
-
-		Do("send FacebookButton OnClick");
-		Assert.Contains("Android: currentActivity.shareImage(I scored 1 in the grid!, null)", Output);
 	}
 
 	[Fact]

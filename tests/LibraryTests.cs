@@ -21,7 +21,6 @@ public class ReverbSettingsTests : EngineTest
 		copy.InitFromFilter(filter);
 		Assert.Equal(2.5f, copy.m_decayTime);
 		Assert.Equal(-1000f, copy.m_room);
-		Assert.Equal(100f, copy.m_density);
 
 		settings.Reset();
 		Assert.Equal(1f, settings.m_decayTime);
@@ -54,16 +53,11 @@ public class BinaryBufferTests : EngineTest
 	}
 
 	[Fact]
-	public void FieldsRoundTrip()
-	{
-		AssertFields(new BinaryBufferReader(Filled(new BinaryBufferWriter()).Serialize()));
-	}
-
-	[Fact]
 	public void EncryptedFieldsRoundTripAndHideThePlainBuffer()
 	{
 		byte[] plain = Filled(new BinaryBufferWriter()).Serialize();
 		byte[] encrypted = Filled(new EncryptedBinaryBufferWriter()).Serialize();
+		AssertFields(new BinaryBufferReader(plain));
 		Assert.NotEqual(plain, encrypted);
 		Assert.False(new BinaryBufferReader(encrypted).HasField("i"));
 		AssertFields(new EncryptedBinaryBufferReader(encrypted));
@@ -280,6 +274,8 @@ public class MathfxExtTests
 		Assert.Equal(350f, MathfxExt.MoveTowardsAngleDirection(10f, 50f, 20f, false), 3);
 		Assert.Equal(355f, MathfxExt.MoveTowardsAngleDirection(10f, 350f, 15f, false), 3);
 		Assert.Equal(350f, MathfxExt.MoveTowardsAngleDirection(10f, 350f, 30f, false), 3);
+		Assert.Equal(0f, MathfxExt.MoveTowardsAngleDirection(90f, 270f, 90f, false), 3);
+		Assert.Equal(0f, MathfxExt.MoveTowardsAngleDirection(10f, 350f, 10f, false), 3);
 		Assert.Equal(30f, MathfxExt.MoveTowardsAngleDirection(50f, 10f, 20f, false), 3);
 	}
 

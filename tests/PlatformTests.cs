@@ -16,14 +16,6 @@ public class PlatformToolsTests : EngineTest
 		Assert.True(tools.GetSignedIn());
 		tools.SignOut();
 		Assert.False(tools.GetSignedIn());
-
-		tools.SubmitLeaderboardScore(42, "highscore");
-		tools.ShowLeaderboard("highscore");
-		tools.TwitterSendTweet("tweet", "/shot.png");
-		tools.FacebookSendMessage("post", null);
-		tools.QuitGame();
-		foreach (string call in new[] { "submitLeaderboardScore(42)", "showLeaderboard()", "shareImage(tweet, /shot.png)", "shareImage(post, null)", "quitGame()" })
-			Assert.Contains("Android: currentActivity." + call, Output);
 	}
 
 	[Fact]

@@ -28,7 +28,7 @@ namespace UnityEngine
 		internal static readonly List<string> screenshots = new List<string>();
 
 		/// Where Application.persistentDataPath points.
-		public static string dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "persistent-data");
+		public static string dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "persistent-data");
 
 		/// The exceptions that scripts threw, in order.
 		public static readonly List<Exception> exceptions = new List<Exception>();
