@@ -384,6 +384,7 @@ public class AudioChannelBank : SelriRixBehavior
         source.loop = false;
         source.rolloffMode = AudioRolloffMode.Linear;
         source.pitch = 1.0f;
+        source.pan = 0.0f;
         source.clip = null;
 
         AudioReverbFilter reverbFilter = source.gameObject.GetComponent<AudioReverbFilter>();

@@ -81,6 +81,7 @@ public class AudioManagerTests : AudioTest
 			manager.PlayOneShot(plain = Clip("plain" + i, 5f), 0.7f, false);
 		Frames(1);
 		Assert.Equal(0.7f, SourceOf(plain).volume);
+		Assert.Equal(0f, SourceOf(plain).pan);
 	}
 
 	[Fact]
