@@ -71,7 +71,7 @@ public class AudioController : MonoBehaviour {
 			}
 			else if (fading)
 			{
-				float targVolume = fadeIn ? 1f : 0f;
+				float targVolume = fadeIn ? maxVolume : 0f;
 
 				if (Time.time < fadeStartTime + fadeSpeed)
 				{
@@ -123,8 +123,8 @@ public class AudioController : MonoBehaviour {
 	public void FadeIn()
 	{
 		Logger.Assert(loop, "Can't fade in non-looping audio clips!");
-		//ignore if non looping or currently at 1.0
-		if (currentVolume != 1.0f && !fading && loop)
+		//ignore if non looping or currently at maxVolume
+		if (currentVolume != maxVolume && !fading && loop)
 		{
 			StartFade(true);
 		}

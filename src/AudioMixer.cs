@@ -18,6 +18,8 @@ public class AudioMixer : SelriRixBehavior {
         get { return maxVolume; }
         set {
             maxVolume = value;
+            SetMainAudioChannelVolume(GetMainChannelVolume());
+            SetAlternateAudioChannelVolume(GetAlternateChannelVolume());
         }
     }
 
@@ -81,7 +83,7 @@ public class AudioMixer : SelriRixBehavior {
     }
 
     public void PlayLoopingSync(AudioClip clip, PlayMode mode) {
-        float time = GetMainAudioChannel().time;
+        float time = GetMainAudioChannel() != null ? GetMainAudioChannel().time : 0.0f;
         PlayLooping(clip, mode);
         GetMainAudioChannel().time = time;
     }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class AudioReverbSettings {
     public float m_decayHFRatio = 0.5f;
@@ -60,63 +61,63 @@ public class AudioReverbSettings {
 
         string item;
         if(dictionary.TryGetValue("decayHFRatio", out item)) {
-            float decayHFRatio = float.Parse(item);
+            float decayHFRatio = float.Parse(item, CultureInfo.InvariantCulture);
             m_decayHFRatio = decayHFRatio;
         }
         if(dictionary.TryGetValue("decayTime", out item)) {
-            float decayTime = float.Parse(item);
+            float decayTime = float.Parse(item, CultureInfo.InvariantCulture);
             m_decayTime = decayTime;
         }
         if(dictionary.TryGetValue("density", out item)) {
-            float density = float.Parse(item);
+            float density = float.Parse(item, CultureInfo.InvariantCulture);
             m_density = density;
         }
         if(dictionary.TryGetValue("diffusion", out item)) {
-            float diffusion = float.Parse(item);
+            float diffusion = float.Parse(item, CultureInfo.InvariantCulture);
             m_diffusion = diffusion;
         }
         if(dictionary.TryGetValue("dryLevel", out item)) {
-            float dryLevel = float.Parse(item);
+            float dryLevel = float.Parse(item, CultureInfo.InvariantCulture);
             m_dryLevel = dryLevel;
         }
         if(dictionary.TryGetValue("hfReference", out item)) {
-            float hfReference = float.Parse(item);
+            float hfReference = float.Parse(item, CultureInfo.InvariantCulture);
             m_hfReference = hfReference;
         }
         if(dictionary.TryGetValue("lFReference", out item)) {
-            float lFReference = float.Parse(item);
+            float lFReference = float.Parse(item, CultureInfo.InvariantCulture);
             m_lFReference = lFReference;
         }
         if(dictionary.TryGetValue("reflectionsDelay", out item)) {
-            float reflectionsDelay = float.Parse(item);
+            float reflectionsDelay = float.Parse(item, CultureInfo.InvariantCulture);
             m_reflectionsDelay = reflectionsDelay;
         }
         if(dictionary.TryGetValue("reflectionsLevel", out item)) {
-            float reflectionsLevel = float.Parse(item);
+            float reflectionsLevel = float.Parse(item, CultureInfo.InvariantCulture);
             m_reflectionsLevel = reflectionsLevel;
         }
         if(dictionary.TryGetValue("reverbDelay", out item)) {
-            float reverbDelay = float.Parse(item);
+            float reverbDelay = float.Parse(item, CultureInfo.InvariantCulture);
             m_reverbDelay = reverbDelay;
         }
         if(dictionary.TryGetValue("reverbLevel", out item)) {
-            float reverbLevel = float.Parse(item);
+            float reverbLevel = float.Parse(item, CultureInfo.InvariantCulture);
             m_reverbLevel = reverbLevel;
         }
         if(dictionary.TryGetValue("room", out item)) {
-            float room = float.Parse(item);
+            float room = float.Parse(item, CultureInfo.InvariantCulture);
             m_room = room;
         }
         if(dictionary.TryGetValue("roomHF", out item)) {
-            float roomHF = float.Parse(item);
+            float roomHF = float.Parse(item, CultureInfo.InvariantCulture);
             m_roomHF = roomHF;
         }
         if(dictionary.TryGetValue("roomLF", out item)) {
-            float roomLF = float.Parse(item);
+            float roomLF = float.Parse(item, CultureInfo.InvariantCulture);
             m_roomLF = roomLF;
         }
         if(dictionary.TryGetValue("roomRolloff", out item)) {
-            float roomRolloff = float.Parse(item);
+            float roomRolloff = float.Parse(item, CultureInfo.InvariantCulture);
             m_roomRolloff = roomRolloff;
         }
     }

@@ -16,7 +16,9 @@ public class AudioSet {
         get { 
             float length = 0;
             if(m_clips.Length > 0 && m_index < m_clips.Length) {
-                length = m_clips[m_index].length;
+                // in sequence mode GetNext has already moved past the clip that plays
+                int index = m_mode == Mode.Sequence ? (m_index + m_clips.Length - 1) % m_clips.Length : m_index;
+                length = m_clips[index].length;
 
             }
             return length;

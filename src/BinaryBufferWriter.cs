@@ -158,7 +158,7 @@ public class BinaryBufferWriter {
             textOffset += 4;
 
             // copy values to end (saves a lot of processing by doing 1 copy)
-            int dataOffset = textOffset;
+            int dataOffset = metaDataSize;
             Buffer.BlockCopy(valueTableStream.GetBuffer(), 0, result, dataOffset, valuesOffset);
         }
 

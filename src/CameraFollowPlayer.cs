@@ -54,6 +54,7 @@ public class CameraFollowPlayer : MonoBehaviour {
 				ref rotationVelocity,
 				useRotationSmoothTime,
 				rotationDamping);
+		currentRotation = Quaternion.AngleAxis(currentRotationAngle, Vector3.up);
 		
 		// Damp the height
 		currentHeight = Mathf.Lerp(currentHeight, wantedHeight, heightDamping * Time.deltaTime);

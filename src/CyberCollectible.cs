@@ -63,6 +63,7 @@ public class CyberCollectible : MonoBehaviour {
     public void ChangeState(CollectibleState state)
     {
         currentState = state;
+        StopCoroutine("TurnOff");
 
         if (state == CollectibleState.on)
         {
@@ -89,7 +90,7 @@ public class CyberCollectible : MonoBehaviour {
             
             onObject.SetActive(false);            
         
-            StartCoroutine(TurnOff());
+            StartCoroutine("TurnOff");
         }
         else if(state == CollectibleState.waiting)
         {

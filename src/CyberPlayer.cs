@@ -42,14 +42,14 @@ public class CyberPlayer : MonoBehaviour {
 	
 	public void IncreaseSpeed() {
 	
-		if (currentSpeed * increaseSpeedFactor < maxSpeed) {
+		if (currentSpeed < maxSpeed) {
 			currentSpeed *= increaseSpeedFactor;
 			if (currentSpeed > maxSpeed) {
 				 currentSpeed = maxSpeed;
 			}
 		}
 		
-		if (currentRotationSpeed * increaseSpeedFactor < maxRotationSpeed) {
+		if (currentRotationSpeed < maxRotationSpeed) {
 			currentRotationSpeed *= increaseSpeedFactor;
 			if (currentRotationSpeed > maxRotationSpeed) {
 				 currentRotationSpeed = maxRotationSpeed;

@@ -35,12 +35,12 @@ public class UfoPlayer : MonoBehaviour {
 		if(directionIndicator == null) {
 			moveForward = false;
 			currentRotation += rotationSpeed;
-			transform.rotation = Quaternion.Euler(transform.rotation.x, currentRotation, transform.rotation.z);
+			transform.rotation = Quaternion.Euler(transform.eulerAngles.x, currentRotation, transform.eulerAngles.z);
 		} else {
 			if(rotationIncrementTime > 0f) {
 				if(timer < Time.time) {
 					currentRotation += rotationSpeed;
-					directionIndicator.transform.rotation = Quaternion.Euler(directionIndicator.transform.rotation.x, currentRotation, directionIndicator.transform.rotation.z);
+					directionIndicator.transform.rotation = Quaternion.Euler(directionIndicator.transform.eulerAngles.x, currentRotation, directionIndicator.transform.eulerAngles.z);
 					timer = Time.time + rotationIncrementTime;
 				}
 			}
@@ -49,8 +49,8 @@ public class UfoPlayer : MonoBehaviour {
 	public void ReleasedButton() {
 		moveForward = true;
 		if(directionIndicator) {
-			transform.rotation = Quaternion.Euler(transform.rotation.x, currentRotation, transform.rotation.z);
-			directionIndicator.transform.rotation = Quaternion.Euler(directionIndicator.transform.rotation.x, currentRotation, directionIndicator.transform.rotation.z);
+			transform.rotation = Quaternion.Euler(transform.eulerAngles.x, currentRotation, transform.eulerAngles.z);
+			directionIndicator.transform.rotation = Quaternion.Euler(directionIndicator.transform.eulerAngles.x, currentRotation, directionIndicator.transform.eulerAngles.z);
 		}
 	}
 	public void PressedButton() {

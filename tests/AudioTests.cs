@@ -54,6 +54,10 @@ public class AudioManagerTests : AudioTest
 		Assert.Contains("Skipped minor because there are no free channels!", Output);
 		manager.PlayOneShotWithPriority(Clip("urgent", 1f), 1f, false, 0);
 		Assert.Contains("Audio: urgent", Output);
+
+		AudioSet set = new AudioSet { m_clips = new[] { Clip("one", 1f), Clip("two", 2f) }, m_mode = AudioSet.Mode.Sequence };
+		set.Play();
+		Assert.Equal(1f, set.CurrentClipLength);
 	}
 
 	[Fact]
@@ -151,7 +155,7 @@ public class AudioMixerTests : AudioTest
 		AudioMixer mixer = Game.Find("Audio").AddComponent<AudioMixer>();
 		Frames(1);
 		AudioClip first = Clip("first", 60f), second = Clip("second", 60f);
-		mixer.PlayLooping(first, AudioMixer.PlayMode.Fade);
+		mixer.PlayLoopingSync(first, AudioMixer.PlayMode.Fade);
 		Frames(1);
 		Assert.InRange(SourceOf(first).volume, 0.01f, 0.1f);
 		Frames(40);
@@ -179,6 +183,8 @@ public class AudioMixerTests : AudioTest
 		mixer.Play(first, AudioMixer.PlayMode.Immediate);
 		Assert.Equal(0.6f, SourceOf(first).volume, 3);
 		Assert.False(SourceOf(first).loop);
+		mixer.Volume = 0.3f;
+		Assert.Equal(0.3f, SourceOf(first).volume, 3);
 		mixer.Stop(AudioMixer.PlayMode.Fade);
 		Frames(40);
 		Assert.Null(SourceOf(first));
@@ -218,9 +224,12 @@ public class AudioControllerTests : AudioTest
 		Frames(40);
 		Assert.False(manager.IsLoopingPlaying(hum));
 
+		near.maxVolume = 0.5f;
 		near.FadeIn();
 		Frames(2);
 		Assert.True(manager.IsLoopingPlaying(hum));
+		Frames(60);
+		Assert.Equal(0.5f, manager.GetLoopingVolume(hum));
 		Assert.Empty(EngineHost.exceptions);
 	}
 }

@@ -11,7 +11,13 @@ public class ReverbSettingsTests : EngineTest
 	public void ReadsTextWritesFilterAndResets()
 	{
 		AudioReverbSettings settings = new AudioReverbSettings();
-		settings.InitFromText("decayTime=2.5\nroom = -1000 # a comment\nunknown=3\n");
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try {
+			settings.InitFromText("decayTime=2.5\nroom = -1000 # a comment\nunknown=3\n");
+		} finally {
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
 		Assert.Equal(2.5f, settings.m_decayTime);
 		Assert.Equal(-1000f, settings.m_room);
 
@@ -38,6 +44,7 @@ public class BinaryBufferTests : EngineTest
 		writer.AddField("b", true);
 		writer.AddField("s", "héllo");
 		writer.AddField("d", 2.25);
+		writer.AddField("d", 7); // a name under two types keeps one entry
 		return writer;
 	}
 
@@ -325,9 +332,9 @@ public class AlphanumComparatorTests
 	[Fact]
 	public void SortsNumbersByValue()
 	{
-		string[] names = { "file10", "file2", "file1b", "file1", "a", "file1a" };
+		string[] names = { "file10", "file2", "file12345678901", "file1b", "file\u0663", "file1", "a", "file1a" };
 		System.Array.Sort(names, new AlphanumComparator.AlphanumComparator());
-		Assert.Equal(new[] { "a", "file1", "file1a", "file1b", "file2", "file10" }, names);
+		Assert.Equal(new[] { "a", "file1", "file1a", "file1b", "file2", "file\u0663", "file10", "file12345678901" }, names);
 		Assert.Equal(0, new AlphanumComparator.AlphanumComparator().Compare(null, "x"));
 	}
 }

@@ -39,8 +39,8 @@ namespace AlphanumComparator
 				return 0;
 			}
 			
-			int thisMarker = 0, thisNumericChunk = 0;
-			int thatMarker = 0, thatNumericChunk = 0;
+			int thisMarker = 0;
+			int thatMarker = 0;
 		
 			while ( ( thisMarker < s1.Length ) || ( thatMarker < s2.Length ) ) 
 			{
@@ -84,17 +84,15 @@ namespace AlphanumComparator
 				int result = 0;
 				if ( Char.IsDigit( thisChunk[0] ) && Char.IsDigit( thatChunk[0] ) ) 
 				{
-					thisNumericChunk = Convert.ToInt32( thisChunk.ToString() );
-					thatNumericChunk = Convert.ToInt32( thatChunk.ToString() );
+					// Digit runs of any length or script: without leading zeros, the shorter run is
+					// the smaller number, and runs of one length compare digit by digit
+					string thisNumericChunk = thisChunk.ToString().TrimStart( '0' );
+					string thatNumericChunk = thatChunk.ToString().TrimStart( '0' );
+					result = thisNumericChunk.Length.CompareTo( thatNumericChunk.Length );
 
-					if ( thisNumericChunk < thatNumericChunk ) 
+					for ( int i = 0; result == 0 && i < thisNumericChunk.Length; i++ )
 					{
-						result = -1;
-					}
-				
-					if ( thisNumericChunk > thatNumericChunk ) 
-					{
-						result = 1;
+						result = char.GetNumericValue( thisNumericChunk[i] ).CompareTo( char.GetNumericValue( thatNumericChunk[i] ) );
 					}
 				} 
 				else 
