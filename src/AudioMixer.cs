@@ -240,12 +240,12 @@ public class AudioMixer : SelriRixBehavior {
     }
 
     private float GetAlternateChannelVolume() {
-        float mainVolume = channel2Volume;
+        float altVolume = channel2Volume;
         if(channel1IsMain == false) {
-            mainVolume = channel1Volume;
+            altVolume = channel1Volume;
         }
 
-        return mainVolume;
+        return altVolume;
     }
 
     // Take into account paused

@@ -33,9 +33,9 @@ public class CameraFollowPlayer : MonoBehaviour {
 		
 		
 		// How far apart to we want to be?
-		Quaternion wantedRotation = Quaternion.AngleAxis(currentRotationAngle, Vector3.up);
-		Quaternion currentRotation = Quaternion.AngleAxis(wantedRotationAngle, Vector3.up);
-		float angleDiff = Quaternion.Angle(wantedRotation, currentRotation);
+		Quaternion currentRotation = Quaternion.AngleAxis(currentRotationAngle, Vector3.up);
+		Quaternion wantedRotation = Quaternion.AngleAxis(wantedRotationAngle, Vector3.up);
+		float angleDiff = Quaternion.Angle(currentRotation, wantedRotation);
 		
 		
 		// Make sure we adjust the interpolation between the two based on how far away

@@ -144,7 +144,7 @@ public class Utils
 	/// <summary>
 	/// Encode the given string using ROT13 (http://en.wikipedia.org/wiki/ROT13).
 	/// </summary>
-	public static string UTF8Encode(string value)
+	public static string Rot13Encode(string value)
 	{
 		char[] charArray = new char[value.Length];
 		for (int i = 0; i < value.Length; ++i)

@@ -134,8 +134,8 @@ public class UtilsTests : EngineTest
 	[Fact]
 	public void Rot13RotatesLettersOnly()
 	{
-		Assert.Equal("Uryyb, Jbeyq! 42", Utils.UTF8Encode("Hello, World! 42"));
-		Assert.Equal("Hello", Utils.UTF8Encode(Utils.UTF8Encode("Hello")));
+		Assert.Equal("Uryyb, Jbeyq! 42", Utils.Rot13Encode("Hello, World! 42"));
+		Assert.Equal("Hello", Utils.Rot13Encode(Utils.Rot13Encode("Hello")));
 	}
 
 	[Fact]
