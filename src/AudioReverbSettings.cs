@@ -61,64 +61,49 @@ public class AudioReverbSettings {
 
         string item;
         if(dictionary.TryGetValue("decayHFRatio", out item)) {
-            float decayHFRatio = float.Parse(item, CultureInfo.InvariantCulture);
-            m_decayHFRatio = decayHFRatio;
+            m_decayHFRatio = float.Parse(item, CultureInfo.InvariantCulture);
         }
         if(dictionary.TryGetValue("decayTime", out item)) {
-            float decayTime = float.Parse(item, CultureInfo.InvariantCulture);
-            m_decayTime = decayTime;
+            m_decayTime = float.Parse(item, CultureInfo.InvariantCulture);
         }
         if(dictionary.TryGetValue("density", out item)) {
-            float density = float.Parse(item, CultureInfo.InvariantCulture);
-            m_density = density;
+            m_density = float.Parse(item, CultureInfo.InvariantCulture);
         }
         if(dictionary.TryGetValue("diffusion", out item)) {
-            float diffusion = float.Parse(item, CultureInfo.InvariantCulture);
-            m_diffusion = diffusion;
+            m_diffusion = float.Parse(item, CultureInfo.InvariantCulture);
         }
         if(dictionary.TryGetValue("dryLevel", out item)) {
-            float dryLevel = float.Parse(item, CultureInfo.InvariantCulture);
-            m_dryLevel = dryLevel;
+            m_dryLevel = float.Parse(item, CultureInfo.InvariantCulture);
         }
         if(dictionary.TryGetValue("hfReference", out item)) {
-            float hfReference = float.Parse(item, CultureInfo.InvariantCulture);
-            m_hfReference = hfReference;
+            m_hfReference = float.Parse(item, CultureInfo.InvariantCulture);
         }
         if(dictionary.TryGetValue("lFReference", out item)) {
-            float lFReference = float.Parse(item, CultureInfo.InvariantCulture);
-            m_lFReference = lFReference;
+            m_lFReference = float.Parse(item, CultureInfo.InvariantCulture);
         }
         if(dictionary.TryGetValue("reflectionsDelay", out item)) {
-            float reflectionsDelay = float.Parse(item, CultureInfo.InvariantCulture);
-            m_reflectionsDelay = reflectionsDelay;
+            m_reflectionsDelay = float.Parse(item, CultureInfo.InvariantCulture);
         }
         if(dictionary.TryGetValue("reflectionsLevel", out item)) {
-            float reflectionsLevel = float.Parse(item, CultureInfo.InvariantCulture);
-            m_reflectionsLevel = reflectionsLevel;
+            m_reflectionsLevel = float.Parse(item, CultureInfo.InvariantCulture);
         }
         if(dictionary.TryGetValue("reverbDelay", out item)) {
-            float reverbDelay = float.Parse(item, CultureInfo.InvariantCulture);
-            m_reverbDelay = reverbDelay;
+            m_reverbDelay = float.Parse(item, CultureInfo.InvariantCulture);
         }
         if(dictionary.TryGetValue("reverbLevel", out item)) {
-            float reverbLevel = float.Parse(item, CultureInfo.InvariantCulture);
-            m_reverbLevel = reverbLevel;
+            m_reverbLevel = float.Parse(item, CultureInfo.InvariantCulture);
         }
         if(dictionary.TryGetValue("room", out item)) {
-            float room = float.Parse(item, CultureInfo.InvariantCulture);
-            m_room = room;
+            m_room = float.Parse(item, CultureInfo.InvariantCulture);
         }
         if(dictionary.TryGetValue("roomHF", out item)) {
-            float roomHF = float.Parse(item, CultureInfo.InvariantCulture);
-            m_roomHF = roomHF;
+            m_roomHF = float.Parse(item, CultureInfo.InvariantCulture);
         }
         if(dictionary.TryGetValue("roomLF", out item)) {
-            float roomLF = float.Parse(item, CultureInfo.InvariantCulture);
-            m_roomLF = roomLF;
+            m_roomLF = float.Parse(item, CultureInfo.InvariantCulture);
         }
         if(dictionary.TryGetValue("roomRolloff", out item)) {
-            float roomRolloff = float.Parse(item, CultureInfo.InvariantCulture);
-            m_roomRolloff = roomRolloff;
+            m_roomRolloff = float.Parse(item, CultureInfo.InvariantCulture);
         }
     }
 

@@ -140,7 +140,6 @@ public class CyberPlayer : MonoBehaviour {
 				} else if (TouchInput.TouchReleased(touch)) {
 					ReleasedButton();
 				}
-			} else {
 			}
 
 			if (turningLeft) {

@@ -147,7 +147,7 @@ public class ObjectPool : MonoBehaviour
 				// we can find it easily when active.
                 // We need this or we couldn't easily re-use the gameobject
 				obj.transform.parent = transform;
-				(obj as GameObject).SetActive (false);
+				obj.SetActive (false);
 			}
 			else
 			{

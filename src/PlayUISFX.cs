@@ -10,7 +10,7 @@ public class PlayUISFX : MonoBehaviour
 		unpause
 	}
 
-	public PlayUISFX.SFXType type;
+	public SFXType type;
 	
 	void OnPress()
 	{

@@ -49,9 +49,7 @@ public class SocialNetworkScreenshot : MonoBehaviour
 	
 	private string GetPathToFile()
 	{
-		string filePath = FILE_NAME;
-		filePath = Application.persistentDataPath + "/" + FILE_NAME;
-		return filePath;
+		return Application.persistentDataPath + "/" + FILE_NAME;
 	}
 	
 	private bool SaveComplete()

@@ -207,10 +207,10 @@ public class TouchInput : Singleton<TouchInput> {
 							theRecord.deltaPosition = (Vector2)Input.mousePosition - theRecord.position;
 						} else if ( Input.GetMouseButtonDown( index ) ) {
 							theRecord.phase = TouchPhase.Began;
-							theRecord.deltaPosition = (Vector2)Vector3.zero;
-							theRecord.startPosition = (Vector2)Input.mousePosition;
+							theRecord.deltaPosition = Vector2.zero;
+							theRecord.startPosition = Input.mousePosition;
 							theRecord.startTime = Time.realtimeSinceStartup;
-							theRecord.position = (Vector2)Input.mousePosition;
+							theRecord.position = Input.mousePosition;
 						} else {
 							// when the user is dragging around on the desktop section, they
 							// can only do it with the mouse down.				
@@ -221,7 +221,7 @@ public class TouchInput : Singleton<TouchInput> {
 								theRecord.phase = TouchPhase.Stationary;					
 							}
 						}
-						theRecord.position = (Vector2)Input.mousePosition;
+						theRecord.position = Input.mousePosition;
 					}
 				}
 			}
